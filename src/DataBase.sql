@@ -1,0 +1,1 @@
+CREATE TABLE [tablename] ([keyfield] INTEGER PRIMARY KEY, [imagefield] BLOB);
