@@ -18,6 +18,7 @@ namespace PictureInDatabase {
 		private const string SQL_EXISTS = @"SELECT COUNT(*) FROM [tablename] WHERE ([keyfield] = @keyfield);";
 		private const string CONNECTIONSTRING = @"Provider=Microsoft.Jet.OLEDB.4.0;Persist Security Info=False;Data Source=""|DataDirectory|DataBase.mdb""";
 		private void btnLoad_Click(object sender, EventArgs e) {
+			f_Picture.Image?.Dispose();
 			f_Picture.Image = LoadImage((Int32)f_ID.Value);
 		}
 		private void btnSave_Click(object sender, EventArgs e) {
@@ -27,6 +28,7 @@ namespace PictureInDatabase {
 			// The ID control runs from 1 to Int32.MaxValue, so this cast always fits.
 			int key = (Int32)f_ID.Value;
 			SaveImage(key, OFD.FileName);
+			f_Picture.Image?.Dispose();
 			f_Picture.Image = LoadImage(key);
 		}
 		private void btnDelete_Click(object sender, EventArgs e) {
@@ -34,6 +36,7 @@ namespace PictureInDatabase {
 			DeleteImage(key);
 			// Reloading after the delete clears the picture box, because no row is left for this
 			// key.
+			f_Picture.Image?.Dispose();
 			f_Picture.Image = LoadImage(key);
 		}
 		private Image LoadImage(int keyfield) {
@@ -47,9 +50,8 @@ namespace PictureInDatabase {
 					byte[] imagefield = (byte[])cmd.ExecuteScalar();
 					conn.Close();
 					if (imagefield != null && imagefield.Length > 0) {
-						using(MemoryStream ms = new MemoryStream(imagefield)) {
-							return Image.FromStream(ms);
-						}
+						// The stream is left open: GDI+ reads from it for as long as the image lives.
+						return Image.FromStream(new MemoryStream(imagefield));
 					}
 				}
 			}
